@@ -1,0 +1,66 @@
+using Newtonsoft.Json;
+using System.Collections.Generic;
+
+namespace Server.Git
+{
+    public class XlsxToJson : AbstractGit
+    {
+        public override string ChangeScript() 
+        {
+            List<string> files = GetFiles(repositoryPath, ".xlsx");
+            Dictionary<string, Dictionary<long, Dictionary<string, object>>> fileData = new();
+            List<Sheet> sqlSheets = new List<Sheet>();
+            for (int i = 0; i < files.Count; i++)
+            {
+                ExcelManager ex = new ExcelManager(files[i], "");
+                if (ex.Play())
+                {
+                    sheets = ex.sheets;
+                    
+
+                    for (int j = 0; j < sheets.Count; j++)
+                    {
+                        switch (sheets[j].dataEnum[0])
+                        {
+
+                            case "server":
+                                sqlSheets.Add(sheets[j]);
+                                break;
+                            case "client":
+                                fileData.Add(sheets[j].name, sheets[j].dicViewer);
+                                break;
+                            case "all":
+                                string sheetName = sheets[j].name;
+                                var dataDefault = new Dictionary<long, Dictionary<string, object>>();
+                                foreach (var pair in sheets[j].dicViewer) dataDefault.Add(pair.Key, new Dictionary<string, object>(pair.Value));
+                                for (int k = 1; k < sheets[j].dataEnum.Count; k++)
+                                {
+                                    if (sheets[j].dataEnum[k] == "server")
+                                    {
+                                        foreach (var row in dataDefault)
+                                        {
+                                            row.Value.Remove(sheets[j].variable[k]);
+                                        }
+                                    }
+                                }
+                                fileData.Add(sheetName, dataDefault);
+                                sqlSheets.Add(sheets[j]);
+                                break;
+                        }
+
+                    }
+
+
+                }
+                else return "";
+            }
+            if(sheets != null&&sqlSheets.Count != 0) 
+            {
+                ExcelSQL exSQL = new ExcelSQL(sqlSheets);
+                exSQL.DataUpdate();
+            }
+            return JsonConvert.SerializeObject(fileData);
+        }
+       
+    }
+}
