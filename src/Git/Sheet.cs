@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace Server.Git
+{
+    public class Sheet
+    {
+        public string name;
+        public List<string> variable = new();
+        public List<string> type = new();
+        public List<string> dataEnum = new();
+        public Dictionary<long, Dictionary<string, object>> dicViewer = new();
+    }
+}
