@@ -46,7 +46,7 @@ namespace Server.Git
                             for (int i = 0; i < sheet.variable.Count; i++) row.Add(sheet.variable[i], Value(sheet.type[i], reader.GetValue(i)));
                             sheet.dicViewer.Add((long)row[sheet.variable[0]], row);
                         }
-                        sheets.Add(sheet);
+                        if (sheet.variable.Count != 0) sheets.Add(sheet);
                     } while (reader.NextResult());
                 }
                 return true;
@@ -72,7 +72,7 @@ namespace Server.Git
                 case "float":
                     return Convert.ToSingle(cell);
                 case "time":
-                    return cell is DateTime time ? time : DateTime.Parse(cell.ToString(), CultureInfo.InvariantCulture);
+                    return Convert.ToDateTime(cell, CultureInfo.InvariantCulture);
                 default:
                     return cell?.ToString();
             }

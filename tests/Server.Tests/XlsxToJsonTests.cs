@@ -45,6 +45,7 @@ namespace Server.Tests
                     Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), reader.GetDateTime(4));
                     Assert.Equal("it's", reader.GetString(5));
                 }
+                Assert.Equal(DateTime.MinValue, new NpgsqlCommand("SELECT open FROM excel.shop WHERE index = 2", con).ExecuteScalar());
                 using (NpgsqlDataReader reader = new NpgsqlCommand("SELECT * FROM excel.unit ORDER BY index", con).ExecuteReader())
                 {
                     Assert.Equal(new[] { "index", "name", "hp" }, new[] { reader.GetName(0), reader.GetName(1), reader.GetName(2) });
