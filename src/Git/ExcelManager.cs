@@ -39,12 +39,12 @@ namespace Server.Git
                         reader.Read();
                         for (int i = 0; i < sheet.variable.Count; i++) sheet.type.Add(reader.GetValue(i)?.ToString());
                         reader.Read();
-                        for (int i = 0; i < sheet.variable.Count; i++) sheet.dataEnum.Add(reader.GetValue(i)?.ToString());
+                        for (int i = 0; i < sheet.variable.Count; i++) sheet.side.Add(reader.GetValue(i)?.ToString());
                         while (reader.Read() && reader.GetValue(0) != null)
                         {
                             Dictionary<string, object> row = new();
                             for (int i = 0; i < sheet.variable.Count; i++) row.Add(sheet.variable[i], Value(sheet.type[i], reader.GetValue(i)));
-                            sheet.dicViewer.Add((long)row[sheet.variable[0]], row);
+                            sheet.rows.Add((long)row[sheet.variable[0]], row);
                         }
                         if (sheet.variable.Count != 0) sheets.Add(sheet);
                     } while (reader.NextResult());

@@ -42,7 +42,7 @@ namespace Server.Git
                         data.Append("(");
                         for (int j = 0; j < sheets[i].variable.Count; j++)
                         {
-                            if (sheets[i].dataEnum[j] == "client") continue;
+                            if (sheets[i].side[j] == "client") continue;
                             else if (sheets[i].type[j] == "long" && sheets[i].variable[j] == "index")
                             {
                                 data.Append($"\"index\" SERIAL PRIMARY KEY");
@@ -96,7 +96,7 @@ namespace Server.Git
                         sb.Append(sheets[i].name);
                         sb.Append(dataVal.ToString());
 
-                        foreach (var word in sheets[i].dicViewer)
+                        foreach (var word in sheets[i].rows)
                         {
                             if (first) first = !first;
                             else sb.Append(", ");
@@ -105,7 +105,7 @@ namespace Server.Git
 
                             for (int j = 0; j < sheets[i].variable.Count; j++)
                             {
-                                if (sheets[i].dataEnum[j] == "client") continue;
+                                if (sheets[i].side[j] == "client") continue;
                                 if (j != 0) sb.Append(", ");
                                 switch (sheets[i].type[j])
                                 {

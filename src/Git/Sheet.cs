@@ -7,7 +7,7 @@ namespace Server.Git
         public string name;
         public List<string> variable = new();
         public List<string> type = new();
-        public List<string> dataEnum = new();
-        public Dictionary<long, Dictionary<string, object>> dicViewer = new();
+        public List<string> side = new();
+        public Dictionary<long, Dictionary<string, object>> rows = new();
     }
 }

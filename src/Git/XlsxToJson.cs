@@ -20,22 +20,22 @@ namespace Server.Git
 
                     for (int j = 0; j < sheets.Count; j++)
                     {
-                        switch (sheets[j].dataEnum[0])
+                        switch (sheets[j].side[0])
                         {
 
                             case "server":
                                 sqlSheets.Add(sheets[j]);
                                 break;
                             case "client":
-                                fileData.Add(sheets[j].name, sheets[j].dicViewer);
+                                fileData.Add(sheets[j].name, sheets[j].rows);
                                 break;
                             case "all":
                                 string sheetName = sheets[j].name;
                                 var dataDefault = new Dictionary<long, Dictionary<string, object>>();
-                                foreach (var pair in sheets[j].dicViewer) dataDefault.Add(pair.Key, new Dictionary<string, object>(pair.Value));
-                                for (int k = 1; k < sheets[j].dataEnum.Count; k++)
+                                foreach (var pair in sheets[j].rows) dataDefault.Add(pair.Key, new Dictionary<string, object>(pair.Value));
+                                for (int k = 1; k < sheets[j].side.Count; k++)
                                 {
-                                    if (sheets[j].dataEnum[k] == "server")
+                                    if (sheets[j].side[k] == "server")
                                     {
                                         foreach (var row in dataDefault)
                                         {
