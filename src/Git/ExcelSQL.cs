@@ -26,7 +26,7 @@ namespace Server.Git
                     string start = "CREATE TABLE excel.";
                     string value = "INSERT INTO excel.";
                     StringBuilder data;
-                    StringBuilder dataVal = new();
+                    StringBuilder columns = new();
                     ExecuteNonQuery(con, $"DROP SCHEMA excel CASCADE;CREATE SCHEMA excel AUTHORIZATION manager;");
                     sb = new StringBuilder();
 
@@ -34,9 +34,9 @@ namespace Server.Git
                     {
 
                         data = new StringBuilder();
-                        dataVal = new StringBuilder();
+                        columns = new StringBuilder();
 
-                        dataVal.Append("(");
+                        columns.Append("(");
                         data.Append(start);
                         data.Append(sheets[i].name);
                         data.Append("(");
@@ -46,11 +46,11 @@ namespace Server.Git
                             else if (sheets[i].type[j] == "long" && sheets[i].variable[j] == "index")
                             {
                                 data.Append($"\"index\" SERIAL PRIMARY KEY");
-                                dataVal.Append("index");
+                                columns.Append("index");
                             }
                             else
                             {
-                                if (j != 0) { data.Append(","); dataVal.Append(", "); }
+                                if (j != 0) { data.Append(","); columns.Append(", "); }
                                 switch (sheets[i].type[j])
                                 {
                                     case "bool":
@@ -82,21 +82,21 @@ namespace Server.Git
                                         logger.Error("unknown data " + sheets[i].type[j]);
                                         break;
                                 }
-                                dataVal.Append($"{sheets[i].variable[j]}");
+                                columns.Append($"{sheets[i].variable[j]}");
                             }
 
                         }
                         data.Append(");\n");
-                        dataVal.Append(") VALUES ");
+                        columns.Append(") VALUES ");
 
                         bool first = true;
                         sb.Append(data.ToString());
 
                         sb.Append(value);
                         sb.Append(sheets[i].name);
-                        sb.Append(dataVal.ToString());
+                        sb.Append(columns.ToString());
 
-                        foreach (var word in sheets[i].rows)
+                        foreach (var row in sheets[i].rows)
                         {
                             if (first) first = !first;
                             else sb.Append(", ");
@@ -114,15 +114,15 @@ namespace Server.Git
                                     case "long":
                                     case "int":
                                     case "float":
-                                        sb.Append($"{word.Value[sheets[i].variable[j]]}");
+                                        sb.Append($"{row.Value[sheets[i].variable[j]]}");
                                         break;
                                     case "json":
                                     case "string":
                                     case "text":
-                                        sb.Append($"'{word.Value[sheets[i].variable[j]]?.ToString()?.Replace("'", "''")}'");
+                                        sb.Append($"'{row.Value[sheets[i].variable[j]]?.ToString()?.Replace("'", "''")}'");
                                         break;
                                     case "time":
-                                        sb.Append($"'{((DateTime)word.Value[sheets[i].variable[j]]):yyyy-MM-dd HH:mm:ss}'");
+                                        sb.Append($"'{((DateTime)row.Value[sheets[i].variable[j]]):yyyy-MM-dd HH:mm:ss}'");
                                         break;
                                     default:
                                         logger.Error("unknown data value " + sheets[i].type[j]);

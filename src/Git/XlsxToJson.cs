@@ -12,10 +12,10 @@ namespace Server.Git
             List<Sheet> sqlSheets = new List<Sheet>();
             for (int i = 0; i < files.Count; i++)
             {
-                ExcelManager ex = new ExcelManager(files[i], "");
-                if (ex.Play())
+                ExcelManager excel = new ExcelManager(files[i], "");
+                if (excel.Play())
                 {
-                    sheets = ex.sheets;
+                    sheets = excel.sheets;
                     
 
                     for (int j = 0; j < sheets.Count; j++)
@@ -31,19 +31,19 @@ namespace Server.Git
                                 break;
                             case "all":
                                 string sheetName = sheets[j].name;
-                                var dataDefault = new Dictionary<long, Dictionary<string, object>>();
-                                foreach (var pair in sheets[j].rows) dataDefault.Add(pair.Key, new Dictionary<string, object>(pair.Value));
+                                var clientData = new Dictionary<long, Dictionary<string, object>>();
+                                foreach (var pair in sheets[j].rows) clientData.Add(pair.Key, new Dictionary<string, object>(pair.Value));
                                 for (int k = 1; k < sheets[j].side.Count; k++)
                                 {
                                     if (sheets[j].side[k] == "server")
                                     {
-                                        foreach (var row in dataDefault)
+                                        foreach (var row in clientData)
                                         {
                                             row.Value.Remove(sheets[j].variable[k]);
                                         }
                                     }
                                 }
-                                fileData.Add(sheetName, dataDefault);
+                                fileData.Add(sheetName, clientData);
                                 sqlSheets.Add(sheets[j]);
                                 break;
                         }
