@@ -23,12 +23,9 @@ namespace Server.Git
                 {
                     con.Open();
                     StringBuilder sb = new();
-                    string start = "CREATE TABLE excel.";
-                    string value = "INSERT INTO excel.";
                     StringBuilder data;
-                    StringBuilder columns = new();
-                    ExecuteNonQuery(con, $"DROP SCHEMA excel CASCADE;CREATE SCHEMA excel AUTHORIZATION manager;");
-                    sb = new StringBuilder();
+                    StringBuilder columns;
+                    ExecuteNonQuery(con, "DROP SCHEMA excel CASCADE;CREATE SCHEMA excel AUTHORIZATION manager;");
 
                     for (int i = 0; i < sheets.Count; i++)
                     {
@@ -37,7 +34,7 @@ namespace Server.Git
                         columns = new StringBuilder();
 
                         columns.Append("(");
-                        data.Append(start);
+                        data.Append("CREATE TABLE excel.");
                         data.Append(sheets[i].name);
                         data.Append("(");
                         for (int j = 0; j < sheets[i].variable.Count; j++)
@@ -45,7 +42,7 @@ namespace Server.Git
                             if (sheets[i].side[j] == "client") continue;
                             else if (sheets[i].type[j] == "long" && sheets[i].variable[j] == "index")
                             {
-                                data.Append($"\"index\" SERIAL PRIMARY KEY");
+                                data.Append("\"index\" SERIAL PRIMARY KEY");
                                 columns.Append("index");
                             }
                             else
@@ -82,7 +79,7 @@ namespace Server.Git
                                         logger.Error("unknown data " + sheets[i].type[j]);
                                         break;
                                 }
-                                columns.Append($"{sheets[i].variable[j]}");
+                                columns.Append(sheets[i].variable[j]);
                             }
 
                         }
@@ -92,13 +89,13 @@ namespace Server.Git
                         bool first = true;
                         sb.Append(data.ToString());
 
-                        sb.Append(value);
+                        sb.Append("INSERT INTO excel.");
                         sb.Append(sheets[i].name);
                         sb.Append(columns.ToString());
 
                         foreach (var row in sheets[i].rows)
                         {
-                            if (first) first = !first;
+                            if (first) first = false;
                             else sb.Append(", ");
 
                             sb.Append("(");
@@ -114,7 +111,7 @@ namespace Server.Git
                                     case "long":
                                     case "int":
                                     case "float":
-                                        sb.Append($"{row.Value[sheets[i].variable[j]]}");
+                                        sb.Append(row.Value[sheets[i].variable[j]]);
                                         break;
                                     case "json":
                                     case "string":

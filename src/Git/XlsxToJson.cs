@@ -30,7 +30,6 @@ namespace Server.Git
                                 fileData.Add(sheets[j].name, sheets[j].rows);
                                 break;
                             case "all":
-                                string sheetName = sheets[j].name;
                                 var clientData = new Dictionary<long, Dictionary<string, object>>();
                                 foreach (var pair in sheets[j].rows) clientData.Add(pair.Key, new Dictionary<string, object>(pair.Value));
                                 for (int k = 1; k < sheets[j].side.Count; k++)
@@ -43,7 +42,7 @@ namespace Server.Git
                                         }
                                     }
                                 }
-                                fileData.Add(sheetName, clientData);
+                                fileData.Add(sheets[j].name, clientData);
                                 sqlSheets.Add(sheets[j]);
                                 break;
                         }
